@@ -58,9 +58,8 @@ namespace Telvovio.WsDms.Common
         {
             GUserDef ud = null;
 
-            // UserExists ignores case and surrounding spaces, but the loads below use sUserName
-            // exactly as passed, so a name that differs only in case may find the user yet read
-            // empty settings.
+            // UserExists and the loads below both find the user's section ignoring case and
+            // surrounding spaces.
             if (UserExists(sUserName))
             {
                 ud = new GUserDef();
