@@ -456,6 +456,15 @@ namespace Telvovio.WsDms.Common
         {
             var certs = new List<GCertDef>();
 
+            // Stored by SaveCertificates, numbered from 1 in list order.
+            var count = Convert.ToInt32(cfg.Load(user, "CertificateCount", "0"));
+            for (var i = 1; i <= count; i++)
+            {
+                certs.Add(new GCertDef(cfg.Load(user, GRegistryConfig.C_Certificate + i, ""),
+                                       cfg.Load(user, GRegistryConfig.C_CertificateID + i, ""),
+                                       cfg.Load(user, GRegistryConfig.C_CertificateFPrint + i, "")));
+            }
+
             return certs;
         }
 
@@ -562,7 +571,10 @@ namespace Telvovio.WsDms.Common
                 }
 
                 if(r != null)
+                {
                     certs.Remove(r);
+                    SaveCertificates(user, certs);
+                }
             }
         }
 
@@ -574,8 +586,27 @@ namespace Telvovio.WsDms.Common
             SaveCertificates(user, null);
         }
 
+        /// <summary>
+        /// Replaces the user's whole stored set: the certificates numbered from 1 in list order and
+        /// their count, which is all that LoadCertificates reads.
+        /// </summary>
         private void SaveCertificates(string sUser, List<GCertDef> CertDefSet)
         {
+            var count = 0;
+
+            if (CertDefSet != null)
+            {
+                foreach (GCertDef cert in CertDefSet)
+                {
+                    count++;
+                    cfg.Save(sUser, GRegistryConfig.C_Certificate + count, cert.CertificateText);
+                    cfg.Save(sUser, GRegistryConfig.C_CertificateID + count, cert.CertificateID);
+                    cfg.Save(sUser, GRegistryConfig.C_CertificateFPrint + count, cert.CertificateTPrint);
+                }
+            }
+
+            cfg.Save(sUser, "CertificateCount", count.ToString());
+            cfg.SaveDocument();
         }
 
         public void Release()

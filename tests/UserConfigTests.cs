@@ -83,5 +83,68 @@ namespace Telvovio.WsDms.Common.Tests
             Assert.True(ud.UR_DirCreate && ud.UR_FileDownload && !ud.UR_FileUpload);
             Assert.Equal(new[] { "Anna" }, cfg.LoadUsers(true, true));
         }
+
+        private string[] StoredThumbprints(string name)
+        {
+            return new GUserConfig(file).LoadCertificates(name).Select(c => c.CertificateTPrint).ToArray();
+        }
+
+        [Fact]
+        public void AddedCertificatesComeBackInOrder()
+        {
+            SaveUser("Anna", true, "a");
+            new GUserConfig(file).AddOneCertificate("Anna", "CN=B[CN=CA]", "02", "BB22");
+            new GUserConfig(file).AddOneCertificate("Anna", "CN=A[CN=CA]", "01", "AA11");
+
+            Assert.Equal(new[] { "CN=B[CN=CA]|02|BB22", "CN=A[CN=CA]|01|AA11" },
+                         new GUserConfig(file).GetUser("Anna").Certificates.Select(c => c.CertificateText + "|" + c.CertificateID + "|" + c.CertificateTPrint));
+        }
+
+        [Fact]
+        public void CertificatesAreDeletedOneOrAll()
+        {
+            SaveUser("Anna", true, "a");
+            foreach (string n in new[] { "1", "2", "3" })
+            {
+                new GUserConfig(file).AddOneCertificate("Anna", "CN=" + n, "0" + n, "TP" + n);
+            }
+
+            new GUserConfig(file).DeleteOneCertificate("Anna", "01", "TP2");
+            Assert.Equal(new[] { "TP1", "TP2", "TP3" }, StoredThumbprints("Anna"));
+            new GUserConfig(file).DeleteOneCertificate("Anna", " 02", "tp2 ");
+            Assert.Equal(new[] { "TP1", "TP3" }, StoredThumbprints("Anna"));
+
+            new GUserConfig(file).DeleteAllCertificates("Anna");
+            Assert.Empty(StoredThumbprints("Anna"));
+        }
+
+        [Fact]
+        public void CertificateHolderIsFoundIgnoringCase()
+        {
+            SaveUser("Anna", true, "a");
+            SaveUser("Boris", false, "b");
+            new GUserConfig(file).AddOneCertificate("Boris", "CN=B", "02", "BB22");
+
+            GUserConfig cfg = new GUserConfig(file);
+            Assert.Equal("Boris", cfg.GetUserByCertTPrint(" bb22"));
+            Assert.Null(cfg.GetUserByCertTPrint("CC33"));
+        }
+
+        [Fact]
+        public void ThumbprintHeldByAnotherUserThrowsAfterSavingTheRest()
+        {
+            SaveUser("Anna", true, "a");
+            new GUserConfig(file).AddOneCertificate("Anna", "CN=A", "01", "AA11");
+            GUserDef boris = new GUserDef { UserName = "Boris", UserPassword = "b", UserRootPath = "/data/Boris" };
+            boris.Certificates.Add(new GCertDef("CN=A", "01", "aa11"));
+            boris.Certificates.Add(new GCertDef("CN=B", "02", "BB22"));
+
+            Exception ex = Assert.Throws<Exception>(() => new GUserConfig(file).SaveUserDef(boris));
+            Assert.Contains("[CN=A - aa11]", ex.Message);
+
+            Assert.Equal("/data/Boris", new GUserConfig(file).GetUser("Boris").UserRootPath);
+            Assert.Equal(new[] { "BB22" }, StoredThumbprints("Boris"));
+            Assert.Equal(new[] { "AA11" }, StoredThumbprints("Anna"));
+        }
     }
 }
