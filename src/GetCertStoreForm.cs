@@ -60,7 +60,7 @@ namespace Telvovio.WsDms.Common
 				{					
 					// Every column must be a string; a non-string or DBNull value throws and
 					// leaves Selected false.
-					msCertOwner="["+(string) r[0]+"] ["+(string) r[2]+"]] ["+(string) r[1]+"]";
+					msCertOwner="["+(string) r[0]+"] ["+(string) r[2]+"] ["+(string) r[1]+"]";
 					msCertId=(string) r[3];
 					msCertFingerPrint=(string) r[4];
 					mbSelected=true;
