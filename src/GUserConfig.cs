@@ -90,7 +90,7 @@ namespace Telvovio.WsDms.Common
                 ud.SearchCatalog = cfg.Load(sUserName, "SearchCatalog", "");
                 ud.MSSerchUrl = cfg.Load(sUserName, "MSSerchUrl", "");
                 ud.MSSerchUser = cfg.Load(sUserName, "MSSerchUser", "");
-                ud.MSSerchPass = cfg.Load(sUserName, "MSSerchPass", "");
+                ud.MSSerchPass = GWsdmsCommon.DencodePass(cfg.Load(sUserName, "MSSerchPass", ""));
                 ud.UseSMS = cfg.Load(sUserName, "UseSMS", "") == "TRUE" ? true : false;
                 ud.Operator = cfg.Load(sUserName, "Operator", "");
                 ud.TelNumber = cfg.Load(sUserName, "TelNumber", "");
@@ -264,7 +264,7 @@ namespace Telvovio.WsDms.Common
 
             cfg.Save(sUserName, "MSSerchUrl", MSSerchUrl);
             cfg.Save(sUserName, "MSSerchUser", MSSerchUser);
-            cfg.Save(sUserName, "MSSerchPass", MSSerchPass);
+            cfg.Save(sUserName, "MSSerchPass", GWsdmsCommon.EncodePass(MSSerchPass));
             cfg.Save(sUserName, "PlainAuthorizationEnabled", PlainAuthorizationEnabled ? "TRUE" : "FALSE");
             cfg.Save(sUserName, "UseSMS", UseSMS ? "TRUE" : "FALSE");
             cfg.Save(sUserName, "TelNumber", TelNumber);
@@ -322,7 +322,7 @@ namespace Telvovio.WsDms.Common
 
             cfg.Save(sUserName, "MSSerchUrl", MSSerchUrl);
             cfg.Save(sUserName, "MSSerchUser", MSSerchUser);
-            cfg.Save(sUserName, "MSSerchPass", MSSerchPass);
+            cfg.Save(sUserName, "MSSerchPass", GWsdmsCommon.EncodePass(MSSerchPass));
             cfg.Save(sUserName, "PlainAuthorizationEnabled", PlainAuthorizationEnabled ? "TRUE" : "FALSE");
             cfg.Save(sUserName, "UseSMS", UseSMS ? "TRUE" : "FALSE");
             cfg.Save(sUserName, "TelNumber", TelNumber);

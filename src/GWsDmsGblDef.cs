@@ -568,7 +568,7 @@ namespace Telvovio.WsDms.Common
 
             userdef.MSSerchUrl = GRegistryConfig.Load(sUserName, GRegistryConfig.C_MSSerchUrl, "");
             userdef.MSSerchUser = GRegistryConfig.Load(sUserName, GRegistryConfig.C_MSSerchUser, "");
-            userdef.MSSerchPass = GRegistryConfig.Load(sUserName, GRegistryConfig.C_MSSerchPass, "");
+            userdef.MSSerchPass = GWsdmsCommon.DencodePass(GRegistryConfig.Load(sUserName, GRegistryConfig.C_MSSerchPass, ""));
 
             userdef.UseSMS = (GRegistryConfig.Load(sUserName, GRegistryConfig.C_UseSMS, "") == "TRUE");
             userdef.Operator = GRegistryConfig.Load(sUserName, GRegistryConfig.C_Operator, "");
@@ -731,7 +731,7 @@ namespace Telvovio.WsDms.Common
          }
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_MSSerchUrl, MSSerchUrl);
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_MSSerchUser, MSSerchUser);
-         GRegistryConfig.Save(sUserName, GRegistryConfig.C_MSSerchPass, MSSerchPass);
+         GRegistryConfig.Save(sUserName, GRegistryConfig.C_MSSerchPass, GWsdmsCommon.EncodePass(MSSerchPass));
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_PlainAuthorizationEnabled, (PlainAuthorizationEnabled ? "TRUE" : "FALSE"));
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_UseSMS, UseSMS ? "TRUE" : "FALSE");
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_TelNumber, TelNumber);

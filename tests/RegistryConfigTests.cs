@@ -49,6 +49,7 @@ namespace Telvovio.WsDms.Common.Tests
             Assert.Equal(new[] { "CN=A[CN=CA]|01|AA11", "CN=B[CN=CA]|02|BB22" },
                          ud.Certificates.Select(c => c.CertificateText + "|" + c.CertificateID + "|" + c.CertificateTPrint).OrderBy(c => c));
             Assert.NotEqual("Heslo-žluťoučký", GRegistryConfig.Load(UserA, GRegistryConfig.C_Password, ""));
+            Assert.NotEqual("sp", GRegistryConfig.Load(UserA, GRegistryConfig.C_MSSerchPass, ""));
             Assert.Null(store.GetUser(UserB));
         }
 

@@ -32,6 +32,7 @@ namespace Telvovio.WsDms.Common.Tests
             Assert.Equal(new object[] { "/data/Anna", "cat", true, "Heslo-žluťoučký", "http://localhost/", false, "su", "sus", "sp", true, false, "123", "op", 2.5m, true, "/upload" },
                          new object[] { ud.UserRootPath, ud.SearchCatalog, ud.Running, ud.UserPassword, ud.Url, ud.UseIndexingService, ud.MSSerchUrl, ud.MSSerchUser, ud.MSSerchPass, ud.PlainAuthorizationEnabled, ud.UseSMS, ud.TelNumber, ud.Operator, ud.DataLimitGB, ud.UploadOnly, ud.UploadOnlyDir });
             Assert.DoesNotContain("Heslo", File.ReadAllText(file));
+            Assert.DoesNotContain("\"sp\"", File.ReadAllText(file));
             Assert.Null(new GUserConfig(file).GetUser("Boris"));
         }
 
