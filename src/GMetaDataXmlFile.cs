@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security;
 using System.Xml;
 
 namespace Telvovio.WsDms.Common
@@ -67,19 +68,18 @@ namespace Telvovio.WsDms.Common
 			SystemMetadataString="";
 			CustomMetadataString="";
 
-			// Values are concatenated unescaped, so characters like '<' or '&' in them produce
-			// invalid XML.
-			SystemMetadataString+="\r\n<name>"+name+"</name>";
-			SystemMetadataString+="\r\n<category>"+category+"</category>";
-			SystemMetadataString+="\r\n<title>"+title+"</title>";
-			SystemMetadataString+="\r\n<dmstitle>"+dmstitle+"</dmstitle>";			
-			SystemMetadataString+="\r\n<sharedfor>"+sharedfor+"</sharedfor>";
+			// Values are escaped, so characters like '<' or '&' in them read back as plain text.
+			SystemMetadataString+="\r\n<name>"+SecurityElement.Escape(name)+"</name>";
+			SystemMetadataString+="\r\n<category>"+SecurityElement.Escape(category)+"</category>";
+			SystemMetadataString+="\r\n<title>"+SecurityElement.Escape(title)+"</title>";
+			SystemMetadataString+="\r\n<dmstitle>"+SecurityElement.Escape(dmstitle)+"</dmstitle>";			
+			SystemMetadataString+="\r\n<sharedfor>"+SecurityElement.Escape(sharedfor)+"</sharedfor>";
 			// Dates use "yyyy-MM-dd:HH:mm", e.g. 2020-03-05 14:07 becomes "2020-03-05:14:07";
 			// seconds are dropped, and ReadNodeValueDate expects exactly this format.
 			SystemMetadataString+="\r\n<created>"+created.ToString("yyyy-MM-dd:HH:mm")+"</created>";
 			SystemMetadataString+="\r\n<modified>"+modified.ToString("yyyy-MM-dd:HH:mm")+"</modified>";
-			SystemMetadataString+="\r\n<cripted>"+cripted+"</cripted>";
-			SystemMetadataString+="\r\n<publishingticket>"+publishingticket+"</publishingticket>";
+			SystemMetadataString+="\r\n<cripted>"+SecurityElement.Escape(cripted)+"</cripted>";
+			SystemMetadataString+="\r\n<publishingticket>"+SecurityElement.Escape(publishingticket)+"</publishingticket>";
 			SystemMetadataString+="\r\n<publishingto>"+publishingto.ToString("yyyy-MM-dd:HH:mm")+"</publishingto>";
 			SystemMetadataString+="\r\n";
 
@@ -88,8 +88,10 @@ namespace Telvovio.WsDms.Common
 				foreach (string key in Custom.Keys)
 				{
 					string value=Custom[key];
-					// Each key becomes an element name, so keys must be valid XML names.
-					CustomMetadataString+="\r\n<"+key+">"+value+"</"+key+">";
+					// Each key becomes an element name, encoded where it is no valid XML name;
+					// ReadMetadata decodes it back.
+					string element=XmlConvert.EncodeLocalName(key);
+					CustomMetadataString+="\r\n<"+element+">"+SecurityElement.Escape(value)+"</"+element+">";
 				}
 				CustomMetadataString+="\r\n";
 			}		
@@ -134,7 +136,7 @@ namespace Telvovio.WsDms.Common
 			{
 				foreach (XmlNode oNode in customNode.ChildNodes)
 				{
-					string oldName=oNode.Name;
+					string oldName=XmlConvert.DecodeName(oNode.Name);
 					string oldValue=oNode.InnerText;					
 					// A repeated custom element name throws on Add.
 					Custom.Add(oldName,oldValue);

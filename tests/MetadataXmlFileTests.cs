@@ -13,9 +13,9 @@ namespace Telvovio.WsDms.Common.Tests
         public void WrittenFileReadsBackEveryValue()
         {
             var created = new DateTime(2020, 3, 5, 14, 7, 33);
-            var custom = new Dictionary<string, string> { { "project", "Alfa" }, { "owner", "Nováková" } };
+            var custom = new Dictionary<string, string> { { "project", "Alfa" }, { "owner", "Nováková" }, { "due date", "1 < 2" } };
             string sys, cust;
-            GMetadataXmlFile.CreateMetadata("doc.pdf", "smlouvy", "Smlouva", "DMS-1", "all", created, created.AddDays(1),
+            GMetadataXmlFile.CreateMetadata("doc.pdf", "smlouvy", "Smlouva & dodatek", "DMS-1", "all", created, created.AddDays(1),
                                             "N", "T42", created.AddYears(1), custom, out sys, out cust);
             string file = Path.GetTempFileName();
             try
@@ -30,7 +30,7 @@ namespace Telvovio.WsDms.Common.Tests
                 GMetadataXmlFile.ReadMetadata(fileSys, fileCust, out name, out category, out title, out dmstitle, out sharedfor,
                                               out c, out m, out cripted, out ticket, out p, out readCustom);
 
-                Assert.Equal(new[] { "doc.pdf", "smlouvy", "Smlouva", "DMS-1", "all", "N", "T42" },
+                Assert.Equal(new[] { "doc.pdf", "smlouvy", "Smlouva & dodatek", "DMS-1", "all", "N", "T42" },
                              new[] { name, category, title, dmstitle, sharedfor, cripted, ticket });
                 Assert.Equal(new DateTime(2020, 3, 5, 14, 7, 0), c);
                 Assert.Equal(new DateTime(2020, 3, 6, 14, 7, 0), m);
