@@ -363,11 +363,13 @@ namespace Telvovio.WsDms.Common
 			if (!bConnected) TraceAndException("OleDbConnector.Rollback - no connection");
 
 			CloseDataReader();
+			// The provider's rollback ends every level of the SQL Server transaction, the explicit
+			// BEGIN TRANSACTION's too, so the server-side rollback is only sent if a level is left.
+			oTransaction.Rollback();
             if (moCurentDBType == DatabaseTypeEnum.MSSql)
             {
-                UpdateDb("ROLLBACK TRANSACTION;", null);
+                UpdateDb("IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION;", null);
             }
-			oTransaction.Rollback();
             if (moCurentDBType == DatabaseTypeEnum.MSSql)
             {
                 UpdateDb("BEGIN TRANSACTION;", null);
