@@ -507,10 +507,9 @@ namespace Telvovio.WsDms.Common
 
 			CloseDataReader();
 	
-			// The command's Transaction is not assigned here; it keeps whatever the last
-			// SelectFirst or UpdateDb set.
 			oDbCommand.CommandType = CommandType.Text;
 			oDbCommand.CommandText = SQLSelect;						
+			oDbCommand.Transaction = oTransaction;
 			DefineInputParameters(inputparams);
 			oDataAdapter.SelectCommand = oDbCommand;
 			oDataAdapter.Fill(result);
