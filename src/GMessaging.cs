@@ -48,6 +48,7 @@ namespace Telvovio.WsDms.Common
 			{
 				MessageQueue mq=OpenOrCreateQ(QName);
 				Send(mq,msgobj);				
+				mq.Close();
 			}
 			catch
 			{
@@ -82,6 +83,10 @@ namespace Telvovio.WsDms.Common
                 // When CanCreateQ is false and the queue does not exist, mq is null and Read
                 // returns null without blocking.
                 msgobj = Read(mq);			
+                if (mq!=null)
+                {
+                    mq.Close();
+                }
             }
 			catch
 			{
