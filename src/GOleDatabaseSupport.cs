@@ -277,6 +277,8 @@ namespace Telvovio.WsDms.Common
                 // Any failure leaves bConnected false and is reported only through the return
                 // value.
                 TraceLn("Exception in method [Connect] " + ex.Message);
+                // Closes what was opened before the failure while bConnected is still set.
+                Disconnect();
                 bConnected = false;
             }
 			return bConnected;
