@@ -542,6 +542,14 @@ namespace Telvovio.WsDms.Common
          {
             userdef = new GUserDef();
             userdef.UserName = sUserName;
+            // The loads below read the key that UserExists matched.
+            foreach (string key in GRegistryConfig.GetSubkeys(null))
+            {
+               if (key.Trim().ToUpper() == sUserName.Trim().ToUpper())
+               {
+                  sUserName = key;
+               }
+            }
             userdef.UserRootPath = GRegistryConfig.Load(sUserName, GRegistryConfig.C_RootPath, "");
             userdef.SearchCatalog = GRegistryConfig.Load(sUserName, GRegistryConfig.C_SearchCatalog, "");
             // Flags are stored as the strings TRUE and FALSE. A missing value defaults to "" and
