@@ -142,27 +142,27 @@ namespace Telvovio.WsDms.Common
 			if (o is System.DateTime)
 			{
 				param.OleDbType = OleDbType.DBTimeStamp;
-				param.Value = (System.DateTime) o;
+				param.Value = o;
 			}
-			else if (o is decimal || o is Decimal)
+			else if (o is decimal)
 			{
 				param.OleDbType = OleDbType.Decimal;
-				param.Value = (decimal) o;
+				param.Value = o;
 			}
 			else if (o is Int16)
 			{
 				param.OleDbType = OleDbType.SmallInt;
-				param.Value = (Int16) o;
+				param.Value = o;
 			}
-			else if (o is Int32 || o is int)
+			else if (o is Int32)
 			{
 				param.OleDbType = OleDbType.Integer;
-				param.Value = (Int32) o;
+				param.Value = o;
 			}
-			else if (o is string || o is String)
+			else if (o is string)
 			{
 				param.OleDbType = OleDbType.VarChar;
-				param.Value = (string) o;
+				param.Value = o;
 			}
 			else if (o is GOleDatabaseSupport.EmptyParam)
 			{
