@@ -69,32 +69,32 @@ namespace Telvovio.WsDms.Common
                 ud.SearchCatalog = cfg.Load(sUserName, "SearchCatalog", "");
                 // Only the exact text TRUE counts as true. A missing key, "true" or "True" all
                 // give false, and the same holds for every flag below.
-                ud.Running = cfg.Load(sUserName, "Running", "") == "TRUE" ? true : false;
+                ud.Running = cfg.Load(sUserName, "Running", "") == "TRUE";
                 ud.Url = cfg.Load(sUserName, "Url", "");
-                ud.PlainAuthorizationEnabled = cfg.Load(sUserName, "PlainAuthorizationEnabled", "") == "TRUE" ? true : false;
+                ud.PlainAuthorizationEnabled = cfg.Load(sUserName, "PlainAuthorizationEnabled", "") == "TRUE";
                 // The stored password is decoded here. SaveUser and SaveUserPass encode it again
                 // on the way back.
                 ud.UserPassword = GWsdmsCommon.DencodePass(cfg.Load(sUserName, "Password", ""));
 
-                ud.UR_DirCreate = cfg.Load(sUserName, "_DirCreate", "") == "TRUE" ? true : false;
-                ud.UR_DirDelete = cfg.Load(sUserName, "_DirDelete", "") == "TRUE" ? true : false;
-                ud.UR_DirMove = cfg.Load(sUserName, "_DirMove", "") == "TRUE" ? true : false;
-                ud.UR_FileDelete = cfg.Load(sUserName, "_FileDelete", "") == "TRUE" ? true : false;
-                ud.UR_FileDownload = cfg.Load(sUserName, "_FileDownload", "") == "TRUE" ? true : false;
-                ud.UR_FileMove = cfg.Load(sUserName, "_FileMove", "") == "TRUE" ? true : false;
-                ud.UR_FileUpload = cfg.Load(sUserName, "_FileUpload", "") == "TRUE" ? true : false;
+                ud.UR_DirCreate = cfg.Load(sUserName, "_DirCreate", "") == "TRUE";
+                ud.UR_DirDelete = cfg.Load(sUserName, "_DirDelete", "") == "TRUE";
+                ud.UR_DirMove = cfg.Load(sUserName, "_DirMove", "") == "TRUE";
+                ud.UR_FileDelete = cfg.Load(sUserName, "_FileDelete", "") == "TRUE";
+                ud.UR_FileDownload = cfg.Load(sUserName, "_FileDownload", "") == "TRUE";
+                ud.UR_FileMove = cfg.Load(sUserName, "_FileMove", "") == "TRUE";
+                ud.UR_FileUpload = cfg.Load(sUserName, "_FileUpload", "") == "TRUE";
 
                 // Any SearchType other than MS_INDEXINGSERVICE, including a missing one, means the
                 // Windows Search path.
-                ud.UseIndexingService = cfg.Load(sUserName, "SearchType", "") == "MS_INDEXINGSERVICE" ? true : false;
+                ud.UseIndexingService = cfg.Load(sUserName, "SearchType", "") == "MS_INDEXINGSERVICE";
                 ud.SearchCatalog = cfg.Load(sUserName, "SearchCatalog", "");
                 ud.MSSerchUrl = cfg.Load(sUserName, "MSSerchUrl", "");
                 ud.MSSerchUser = cfg.Load(sUserName, "MSSerchUser", "");
                 ud.MSSerchPass = GWsdmsCommon.DencodePass(cfg.Load(sUserName, "MSSerchPass", ""));
-                ud.UseSMS = cfg.Load(sUserName, "UseSMS", "") == "TRUE" ? true : false;
+                ud.UseSMS = cfg.Load(sUserName, "UseSMS", "") == "TRUE";
                 ud.Operator = cfg.Load(sUserName, "Operator", "");
                 ud.TelNumber = cfg.Load(sUserName, "TelNumber", "");
-                ud.UploadOnly = cfg.Load(sUserName, "UploadOnly", "") == "TRUE" ? true : false;
+                ud.UploadOnly = cfg.Load(sUserName, "UploadOnly", "") == "TRUE";
                 ud.UploadOnlyDir = cfg.Load(sUserName, "UploadOnlyDir", "");
                 // The default is the text "0", so a missing key converts to 0. Convert.ToDecimal
                 // uses the current culture, which matches the culture DecimalDataLimit.ToString
@@ -123,7 +123,7 @@ namespace Telvovio.WsDms.Common
 
             foreach (string name in cfg.GetAllUsers())
             {
-                bool ena = cfg.Load(name, "Running", "") == "TRUE" ? true : false;
+                bool ena = cfg.Load(name, "Running", "") == "TRUE";
 
                 if (ena)
                 {
@@ -162,7 +162,7 @@ namespace Telvovio.WsDms.Common
                 Array.Resize<bool>(ref enabled, cnt);
 
                 users[cnt - 1] = name;
-                enabled[cnt - 1] = cfg.Load(name, "Running", "") == "TRUE" ? true : false;
+                enabled[cnt - 1] = cfg.Load(name, "Running", "") == "TRUE";
             }
 
             return cnt;
@@ -373,13 +373,13 @@ namespace Telvovio.WsDms.Common
         /// </summary>
         public bool LoadUserRights(string sUserName, out bool ur_dircreate, out bool ur_dirdelete, out bool ur_dirmove, out bool ur_filedelete, out bool ur_filedownload, out bool ur_filemove, out bool ur_fileupload)
         {
-            ur_dircreate = cfg.Load(sUserName, "_DirCreate", "") == "TRUE" ? true : false;
-            ur_dirdelete = cfg.Load(sUserName, "_DirDelete", "") == "TRUE" ? true : false;
-            ur_dirmove = cfg.Load(sUserName, "_DirMove", "") == "TRUE" ? true : false;
-            ur_filedelete = cfg.Load(sUserName, "_FileDelete", "") == "TRUE" ? true : false;
-            ur_filedownload = cfg.Load(sUserName, "_FileDownload", "") == "TRUE" ? true : false;
-            ur_filemove = cfg.Load(sUserName, "_FileMove", "") == "TRUE" ? true : false;
-            ur_fileupload = cfg.Load(sUserName, "_FileUpload", "") == "TRUE" ? true : false;
+            ur_dircreate = cfg.Load(sUserName, "_DirCreate", "") == "TRUE";
+            ur_dirdelete = cfg.Load(sUserName, "_DirDelete", "") == "TRUE";
+            ur_dirmove = cfg.Load(sUserName, "_DirMove", "") == "TRUE";
+            ur_filedelete = cfg.Load(sUserName, "_FileDelete", "") == "TRUE";
+            ur_filedownload = cfg.Load(sUserName, "_FileDownload", "") == "TRUE";
+            ur_filemove = cfg.Load(sUserName, "_FileMove", "") == "TRUE";
+            ur_fileupload = cfg.Load(sUserName, "_FileUpload", "") == "TRUE";
 
             return true;
         }
@@ -518,7 +518,7 @@ namespace Telvovio.WsDms.Common
         /// </summary>
         public string GetUserByCertTPrint(string CertTPrint)
         {
-            var user = (string)null;
+            string user = null;
 
             foreach (string uname in LoadUsers(true, true))
             {
