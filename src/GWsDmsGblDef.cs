@@ -504,20 +504,20 @@ namespace Telvovio.WsDms.Common
             RegistryKey rk32;
             RegistryKey rk64;
             OpenKeys(subpath, out rk32, out rk64, false);
-            int sValue = defaultvalue;
+            int nValue = defaultvalue;
             if (rk64 != null)
             {
-               sValue = (int)rk64.GetValue(name, defaultvalue);
+               nValue = (int)rk64.GetValue(name, defaultvalue);
             }
             else if (rk32 != null)
             {
-               sValue = (int)rk32.GetValue(name, defaultvalue);
+               nValue = (int)rk32.GetValue(name, defaultvalue);
             }
             else
             {
-               sValue = defaultvalue;
+               nValue = defaultvalue;
             }
-            return sValue;
+            return nValue;
          }
          catch
          {
@@ -725,7 +725,7 @@ namespace Telvovio.WsDms.Common
       {
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_RootPath, RootPath);
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_SearchCatalog, SearchCatalog);
-         // A booleans is stored as TRUE or FALSE text, the form every reader compares against.
+         // A boolean is stored as TRUE or FALSE text, the form every reader compares against.
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_Running, (Running ? "TRUE" : "FALSE"));
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_Password, GWsdmsCommon.EncodePass(Password));
          GRegistryConfig.Save(sUserName, GRegistryConfig.C_Url, Url);
@@ -756,8 +756,7 @@ namespace Telvovio.WsDms.Common
 
       public string ReadParamOfUser(string sUserName, string ParamName, string DefaultValue)
       {
-         string paramvalue = GRegistryConfig.Load(sUserName, ParamName, DefaultValue);
-         return paramvalue;
+         return GRegistryConfig.Load(sUserName, ParamName, DefaultValue);
       }
 
       /// <summary>
@@ -916,22 +915,22 @@ namespace Telvovio.WsDms.Common
       /// </summary>
       public bool CertificateExists(string CertTPrint)
       {
-         bool exits = false;
+         bool exists = false;
          foreach (string user in LoadUsers(true, true))
          {
             if (CertificateExistsForUser(user, CertTPrint))
             {
-               exits = true;
+               exists = true;
                break;
             }
          }
 
-         return exits;
+         return exists;
       }
 
       public bool CertificateExistsForUser(string user, string CertTPrint)
       {
-         bool exits = false;
+         bool exists = false;
          List<GCertDef> CertSet = LoadCertificates(user);
          if (CertSet != null)
          {
@@ -940,13 +939,13 @@ namespace Telvovio.WsDms.Common
                // Thumbprints are compared case-insensitively with whitespace trimmed.
                if (cd.CertificateTPrint.Trim().ToUpper() == CertTPrint.Trim().ToUpper())
                {
-                  exits = true;
+                  exists = true;
                   break;
                }
             }
          }
 
-         return exits;
+         return exists;
       }
 
       /// <summary>
