@@ -136,10 +136,10 @@ namespace Telvovio.WsDms.Common
 			{
 				foreach (XmlNode oNode in customNode.ChildNodes)
 				{
-					string oldName=XmlConvert.DecodeName(oNode.Name);
-					string oldValue=oNode.InnerText;					
+					string customName=XmlConvert.DecodeName(oNode.Name);
+					string customValue=oNode.InnerText;					
 					// A repeated custom element name throws on Add.
-					Custom.Add(oldName,oldValue);
+					Custom.Add(customName,customValue);
 				}
 			}
 		}
