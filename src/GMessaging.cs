@@ -98,17 +98,17 @@ namespace Telvovio.WsDms.Common
 		/// Returns false when nothing was read; a duplicate parameter name throws inside the loop
 		/// and is reported as false with empty outputs.
 		/// </summary>
-		public static bool ReadParsedMsg(string QName,bool CanCreateQ,out string MsgEvemtStr,out Dictionary<string,string> msgprmsDict)
+		public static bool ReadParsedMsg(string QName,bool CanCreateQ,out string MsgEventStr,out Dictionary<string,string> msgprmsDict)
 		{
 			bool bRet=false;
-			MsgEvemtStr=string.Empty;
+			MsgEventStr=string.Empty;
 			msgprmsDict=new Dictionary<string, string>();
 			try
 			{
 				GMessageObject msgobj=ReadMsg(QName,CanCreateQ);
 				if (msgobj!=null)
 				{
-					MsgEvemtStr=msgobj.MessageEvent;
+					MsgEventStr=msgobj.MessageEvent;
 					foreach (GMessageParam msgprm in msgobj.MessageParams)
 					{
 						msgprmsDict.Add(msgprm.Name,msgprm.Value);
@@ -119,7 +119,7 @@ namespace Telvovio.WsDms.Common
 			catch
 			{
 				bRet=false;
-				MsgEvemtStr=string.Empty;				
+				MsgEventStr=string.Empty;				
 				msgprmsDict=new Dictionary<string, string>();
 			}
 			return bRet;

@@ -38,7 +38,7 @@ namespace Telvovio.WsDms.Common
 		private OleDbDataReader oDataReader;
 		private OleDbDataAdapter oDataAdapter;
 		private OleDbCommand oDbCommand;
-		private DatabaseTypeEnum moCurentDBType;
+		private DatabaseTypeEnum moCurrentDBType;
 
 		/// <summary>
 		/// Fixes sort, date format and decimal separator so text dates and numbers round-trip in
@@ -88,15 +88,15 @@ namespace Telvovio.WsDms.Common
 			try
 			{				
 				string sSQLCommand=null;
-				if (moCurentDBType==DatabaseTypeEnum.Oracle)
+				if (moCurrentDBType==DatabaseTypeEnum.Oracle)
 				{
 					sSQLCommand=msOracleConnectCmd;
 				}
-				if (moCurentDBType==DatabaseTypeEnum.Informix)
+				if (moCurrentDBType==DatabaseTypeEnum.Informix)
 				{
 					sSQLCommand=msInformixConnectCmd;
 				}
-				if (moCurentDBType==DatabaseTypeEnum.MSSql)
+				if (moCurrentDBType==DatabaseTypeEnum.MSSql)
 				{
 					sSQLCommand=msMSSQLConnectCmd;
 				}
@@ -114,7 +114,7 @@ namespace Telvovio.WsDms.Common
 			try
 			{				
 				string sSQLCommand=null;				
-				if (moCurentDBType==DatabaseTypeEnum.Informix)
+				if (moCurrentDBType==DatabaseTypeEnum.Informix)
 				{
 					sSQLCommand=msInformixCommitCmd;
 				}				
@@ -245,7 +245,7 @@ namespace Telvovio.WsDms.Common
 
 			if (bConnected) Disconnect();
 			
-			moCurentDBType=aDBType;
+			moCurrentDBType=aDBType;
 			oConnection = new OleDbConnection(connectstring);
 			
             try
@@ -263,7 +263,7 @@ namespace Telvovio.WsDms.Common
                 bConnected = true;
                 // For SQL Server an explicit BEGIN TRANSACTION is sent in addition to the ADO.NET
                 // transaction; Commit and Rollback mirror this pairing.
-                if (moCurentDBType == DatabaseTypeEnum.MSSql)
+                if (moCurrentDBType == DatabaseTypeEnum.MSSql)
                 {
                     UpdateDb("BEGIN TRANSACTION;", null);
                 }
@@ -340,12 +340,12 @@ namespace Telvovio.WsDms.Common
 
 			// An open reader must be closed before another command runs on the same connection.
 			CloseDataReader();
-            if (moCurentDBType == DatabaseTypeEnum.MSSql)
+            if (moCurrentDBType == DatabaseTypeEnum.MSSql)
             {
                 UpdateDb("COMMIT TRANSACTION;", null);
             }
 			oTransaction.Commit();
-            if (moCurentDBType == DatabaseTypeEnum.MSSql)
+            if (moCurrentDBType == DatabaseTypeEnum.MSSql)
             {
                 UpdateDb("BEGIN TRANSACTION;", null);
             }
@@ -368,11 +368,11 @@ namespace Telvovio.WsDms.Common
 			// The provider's rollback ends every level of the SQL Server transaction, the explicit
 			// BEGIN TRANSACTION's too, so the server-side rollback is only sent if a level is left.
 			oTransaction.Rollback();
-            if (moCurentDBType == DatabaseTypeEnum.MSSql)
+            if (moCurrentDBType == DatabaseTypeEnum.MSSql)
             {
                 UpdateDb("IF @@TRANCOUNT > 0 ROLLBACK TRANSACTION;", null);
             }
-            if (moCurentDBType == DatabaseTypeEnum.MSSql)
+            if (moCurrentDBType == DatabaseTypeEnum.MSSql)
             {
                 UpdateDb("BEGIN TRANSACTION;", null);
             }
